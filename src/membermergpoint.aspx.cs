@@ -58,6 +58,7 @@ public partial class MemberMergpoint : System.Web.UI.Page
                 getDataMember(MemCode);
                 getPointMember(MemCode);
             }
+            ScriptManager.RegisterStartupScript(this, this.GetType(), "script_ref_name", script + scriptPoint, true);
 
         }
     }
