@@ -397,6 +397,7 @@ public partial class MemberMergpoint : System.Web.UI.Page
     protected void gvReport_PageIndexChanging(object sender, GridViewPageEventArgs e)
     {
         gvReport.PageIndex = e.NewPageIndex;
+        DdlMemberName_SelectedIndexChanged(sender, e);
     }
 
     protected void gvReport_RowDataBound(object sender, GridViewRowEventArgs e)

@@ -39,7 +39,10 @@ public class Browser
                 form[attr["name"]] = attr.GetValueOrDefault("value", "");
         }
         foreach (Match select in Regex.Matches(Html, "<select name=\"([^\"]*)\".*?</select>", RegexOptions.Singleline))
-            form[select.Groups[1].Value] = Regex.Match(select.Value, "<option (?:selected=\"selected\" )?value=\"([^\"]*)\"").Groups[1].Value;
+        {
+            Match option = Regex.Match(select.Value, "<option selected=\"selected\" value=\"([^\"]*)\"");
+            form[select.Groups[1].Value] = (option.Success ? option : Regex.Match(select.Value, "<option value=\"([^\"]*)\"")).Groups[1].Value;
+        }
         foreach (var (name, value) in fields)
             if (value == null) form.Remove(name); else form[name] = value;
         return Html = http.PostAsync(url, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;

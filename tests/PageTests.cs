@@ -1,3 +1,4 @@
+using System;
 using Xunit;
 using static Browser;
 
@@ -42,5 +43,79 @@ public class PageTests
     public void WithoutAMemberCodeThePageClosesItself()
     {
         Assert.Contains("window.close();", new Browser().Open(null));
+    }
+
+    [Fact]
+    public void ChoosingTheOwnerListsTheOtherMembersAndShowsItsPoint()
+    {
+        string code = NewCode();
+        long owner = Member(code, "Owner", summary: 10), dated = Member(code, "Dated", expireDate: "2027-05-31", summary: 5);
+        long undated = Member(code, "Undated"), deleted = Member(code, "Gone", deleted: 1);
+        var browser = new Browser();
+        browser.Open(code);
+
+        string html = browser.Choose(owner.ToString());
+
+        Assert.Contains($"<td>{dated}</td><td>{code}</td><td>Gold</td><td>Dated Test</td><td>5.00</td><td>31-05-2027</td>", html);
+        Assert.Contains($"<td>{undated}</td><td>{code}</td><td>Gold</td><td>Undated Test</td><td>&nbsp;</td><td>&nbsp;</td>", html);
+        Assert.DoesNotContain($"<td>{owner}</td>", html);
+        Assert.DoesNotContain($"<td>{deleted}</td>", html);
+        Assert.Contains("document.getElementById(\"txtPoint\").value = '10 แต้ม';", html);
+        Assert.DoesNotContain("ckID", browser.Choose("0"));
+    }
+
+    [Fact]
+    public void TheGridShowsItsNextPage()
+    {
+        string code = NewCode();
+        long owner = Member(code, "Owner");
+        for (int i = 1; i <= 12; i++) Member(code, "P" + i.ToString("00"));
+        var browser = new Browser();
+        browser.Open(code);
+        Assert.Contains("<td>P10 Test</td>", browser.Choose(owner.ToString()));
+
+        string html = browser.Post(("__EVENTTARGET", "gvReport"), ("__EVENTARGUMENT", "Page$2"));
+
+        Assert.Contains("<td>P11 Test</td>", html);
+        Assert.Contains("<td>P12 Test</td>", html);
+        Assert.DoesNotContain("<td>P01 Test</td>", html);
+    }
+
+    [Fact]
+    public void MergingMovesTheTickedMembersPointsAndRowsToTheOwner()
+    {
+        string code = NewCode();
+        long owner = Member(code, "Owner", summary: 10), first = Member(code, "First", summary: 5), second = Member(code, "Second", summary: 7);
+        long kept = Member(code, "Kept", summary: 3);
+        string history = (string)Sql("insert into rewardpointhistory (HistoryID, MemberID, TotalPoint) values (uuid(), @p0, 5); select HistoryID from rewardpointhistory where MemberID = @p0", first);
+        long redeem = (long)(ulong)Sql("insert into redeempointordertransaction (MemberID) values (@p0); select last_insert_id()", second);
+        var browser = new Browser();
+        browser.Open(code);
+        browser.Choose(owner.ToString());
+
+        string html = browser.Post(("bntMergePoint", "รวมแต้ม"), (browser.CheckBoxOf(first), "on"), (browser.CheckBoxOf(second), "on"));
+
+        Assert.Contains($"alert('รวมแต้มได้ 22 แต้ม ให้กับ {owner} - Owner Test');", html);
+        Assert.Equal(22m, Sql("select TotalPoint from rewardpointsummary where MemberID = @p0", owner));
+        Assert.Equal(2L, Convert.ToInt64(Sql("select count(*) from members where MemberID in (@p0, @p1) and Activated = 0 and Deleted = 1", first, second)));
+        Assert.Equal(0L, Convert.ToInt64(Sql("select count(*) from rewardpointsummary where MemberID in (@p0, @p1)", first, second)));
+        Assert.Equal((int)owner, Sql("select MemberID from rewardpointhistory where HistoryID = @p0", history));
+        Assert.Equal((int)owner, Sql("select MemberID from redeempointordertransaction where TransactionID = @p0", redeem));
+        Assert.Equal(3m, Sql("select TotalPoint from rewardpointsummary where MemberID = @p0 and (select Deleted from members where MemberID = @p0) = 0", kept));
+    }
+
+    [Fact]
+    public void MergingNeedsAnOwnerTickedMembersAndTheirPoints()
+    {
+        string code = NewCode();
+        long owner = Member(code, "Owner", summary: 10), pointless = Member(code, "Pointless");
+        var browser = new Browser();
+        browser.Open(code);
+
+        Assert.Contains("alert('กรุณาเลือกรายการ สมาชิก ผู้ถือครอง');", browser.Post(("bntMergePoint", "รวมแต้ม")));
+        browser.Choose(owner.ToString());
+        Assert.Contains("alert('กรุณาเลือกสมาชิก หรือ ไม่มีสมาชิก ที่สามารถรวมแต้มได้');", browser.Post(("bntMergePoint", "รวมแต้ม")));
+        Assert.Contains("alert('สมาชิกที่เลือกเพื่อรวมแต้ม ไม่มีแต้ม');", browser.Post(("bntMergePoint", "รวมแต้ม"), (browser.CheckBoxOf(pointless), "on")));
+        Assert.Equal(0L, Convert.ToInt64(Sql("select Deleted from members where MemberID = @p0", pointless)));
     }
 }
