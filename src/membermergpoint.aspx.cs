@@ -500,11 +500,11 @@ public partial class MemberMergpoint : System.Web.UI.Page
             {
                 if (langid == 2)
                 {
-                    script = "alert('ไม่สามารถทำรายการได้ เนี่องจากมีค้นหา member " + MemCode + " ได้มากกว่าหนึ่งรายการ กรุณาทำการรวมแต้มก่อน');";
+                    script = "alert('ไม่สามารถทำรายการได้ เนี่องจากมีค้นหา member " + txtMemcode + " ได้มากกว่าหนึ่งรายการ กรุณาทำการรวมแต้มก่อน');";
                 }
                 else
                 {
-                    script = "alert('Error because search member : " + MemCode + " more than 1 transaction.Please merge point before.');";
+                    script = "alert('Error because search member : " + txtMemcode + " more than 1 transaction.Please merge point before.');";
                 }
                 flag = false;
             }

@@ -1,4 +1,5 @@
 <%-- Stand-in for the login of the member-administration program that opens membermergpoint.aspx:
-     it only sets the session values that program sets (login.aspx?LangID=1&Staffid=7). ./run.sh copies it beside the page. --%>
+     where that program's login sets LangID and Staffid, this only puts the values it is given (login.aspx?LangID=1&Staffid=7)
+     into the session. ./run.sh copies it beside the page. --%>
 <%@ Page Language="C#" %>
-<% Session["LangID"] = Request.QueryString["LangID"]; Session["Staffid"] = Request.QueryString["Staffid"]; %>
+<% foreach (string key in Request.QueryString) Session[key] = Request.QueryString[key]; %>

@@ -15,11 +15,10 @@ public class Browser
     string url;
     public string Html;
 
-    // Opens the stand-in login first, as the member-administration program does, when a language or staff is given.
-    public Browser(string langId = null, string staffId = null)
+    // Logs in first through the stand-in login (such as "LangID=1&Staffid=7"), as the member-administration program does.
+    public Browser(string login = null)
     {
-        if (langId != null || staffId != null)
-            http.GetStringAsync(PageUrl.Replace("membermergpoint.aspx", $"login.aspx?LangID={langId}&Staffid={staffId}")).Wait();
+        if (login != null) http.GetStringAsync(PageUrl.Replace("membermergpoint.aspx", "login.aspx?" + login)).Wait();
     }
 
     public string Open(string memberCode)

@@ -32,7 +32,7 @@ public class PageTests
         string code = NewCode();
         Member(code, "Eve", summary: 15);
 
-        string html = new Browser(langId: "1").Open(code);
+        string html = new Browser("LangID=1").Open(code);
 
         Assert.Contains("Member Point Management", html);
         Assert.Contains("value=\"Merge Point\"", html);
@@ -117,5 +117,52 @@ public class PageTests
         Assert.Contains("alert('กรุณาเลือกสมาชิก หรือ ไม่มีสมาชิก ที่สามารถรวมแต้มได้');", browser.Post(("bntMergePoint", "รวมแต้ม")));
         Assert.Contains("alert('สมาชิกที่เลือกเพื่อรวมแต้ม ไม่มีแต้ม');", browser.Post(("bntMergePoint", "รวมแต้ม"), (browser.CheckBoxOf(pointless), "on")));
         Assert.Equal(0L, Convert.ToInt64(Sql("select Deleted from members where MemberID = @p0", pointless)));
+    }
+
+    [Fact]
+    public void AdjustingAddsAndReducesTheSummaryAndWritesHistory()
+    {
+        string code = NewCode();
+        long member = Member(code, "Adjusted");
+        Sql("insert into rewardpointhistory (HistoryID, MemberID, TotalPoint) values (uuid(), @p0, 100)", member);
+        var browser = new Browser();
+        browser.Open(code);
+
+        string html = browser.Post(("txtAddpoint", "25"), ("txtAddPointReason", "it's a gift"), ("bntAddpoint", "ปรับปรุง"));
+
+        Assert.Contains("alert('ทำรายการเรียบร้อย แต้มที่ทำการเพิ่ม 25 แต้ม');", html);
+        Assert.Equal(125m, Sql("select TotalPoint from rewardpointsummary where MemberID = @p0", member));
+        Assert.Equal(0, Sql("select StaffID from rewardpointhistory where MemberID = @p0 and PointType = 5 and TotalPoint = 25 and Reason = 'it''s a gift'", member));
+
+        browser = new Browser("Staffid=7");
+        browser.Open(code);
+        browser.Post(("txtAddpoint", "-40"), ("txtAddPointReason", "returned"), ("bntAddpoint", "ปรับปรุง"));
+
+        Assert.Equal(85m, Sql("select TotalPoint from rewardpointsummary where MemberID = @p0", member));
+        Assert.Equal(7, Sql("select StaffID from rewardpointhistory where MemberID = @p0 and PointType = 5 and TotalPoint = -40 and Reason = 'returned'", member));
+    }
+
+    [Fact]
+    public void AdjustingNeedsOneMemberAWholeNumberAndAReasonAndLogsAFailingStatement()
+    {
+        string code = NewCode(), twice = NewCode(), nobody = NewCode();
+        long member = Member(code, "Single", summary: 10);
+        Member(twice, "One");
+        Member(twice, "Two");
+        string Adjust(string memberCode, string point, string reason)
+        {
+            var browser = new Browser();
+            browser.Open(memberCode);
+            return browser.Post(("txtAddpoint", point), ("txtAddPointReason", reason), ("bntAddpoint", "ปรับปรุง"));
+        }
+
+        Assert.Contains($"alert('ไม่สามารถทำรายการได้ เนี่องจากมีค้นหา member {twice} ได้มากกว่าหนึ่งรายการ กรุณาทำการรวมแต้มก่อน');", Adjust(twice, "5", "r"));
+        Assert.Contains("alert('ไม่สามารถทำรายการได้ เนี่องจากไม่พบสมาชิกที่ใช้รหัสนี้');", Adjust(nobody, "5", "r"));
+        Assert.Contains("alert('กรุณาระบุจำนวนเป็นตัวเลข');", Adjust(code, "1.5", "r"));
+        Assert.Contains("alert('กรุณาระบุใส่เหตุผลของการแก้ไขก่อน');", Adjust(code, "5", " "));
+        string tooLong = code + new string('x', 300);
+        Assert.Contains("Data too long", Adjust(code, "5", tooLong));
+        Assert.Equal(1L, Convert.ToInt64(Sql("select count(*) from errordetail where ErrorSQL like @p0", "%" + tooLong + "%")));
+        Assert.Equal(10m, Sql("select TotalPoint from rewardpointsummary where MemberID = @p0", member));
     }
 }
