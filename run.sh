@@ -3,7 +3,7 @@
 # ./run.sh test  the same, then runs the tests, stops what it started and exits with the tests' code.
 set -e
 cd "$(dirname "$0")"
-ROOT=$PWD RUN=$PWD/.run PORT=${PORT:-8080}
+ROOT=$PWD RUN=$PWD/.run PORT=8080
 mkdir -p "$RUN"
 dotnet build src -nologo -v q
 cp stubs/login.aspx src/login.aspx
