@@ -49,7 +49,7 @@ until curl -sf -o /dev/null "$URL?MemberCode=0"; do sleep 1; done
 
 if [ "$1" = test ]; then
     set +e
-    PAGE_URL="$URL" dotnet test tests
+    dotnet test tests
     exit $?
 fi
 echo "Serving $URL?MemberCode=CODE (stand-in login: http://127.0.0.1:$PORT/login.aspx?LangID=1&Staffid=1). Ctrl-C stops."

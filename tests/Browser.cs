@@ -8,7 +8,7 @@ using MySql.Data.MySqlClient;
 // Drives the served page as a browser does, and sets up and reads rows of the page's database.
 public class Browser
 {
-    public static readonly string PageUrl = System.Environment.GetEnvironmentVariable("PAGE_URL") ?? "http://127.0.0.1:8080/membermergpoint.aspx";
+    public static readonly string PageUrl = "http://127.0.0.1:8080/membermergpoint.aspx";
     const string Db = "Server=127.0.0.1;Port=3306;Database=pos;Uid=pos;Pwd=pos;SslMode=Disabled;CharSet=utf8mb4";
 
     readonly HttpClient http = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() });
@@ -27,7 +27,7 @@ public class Browser
         return Html = http.GetStringAsync(url).Result;
     }
 
-    // Posts the form back with the values the page holds, changed by the given fields (a null value leaves a field out).
+    // Posts the form back with the values the page holds, changed by the given fields.
     public string Post(params (string name, string value)[] fields)
     {
         var form = new Dictionary<string, string>();
@@ -43,7 +43,7 @@ public class Browser
             form[select.Groups[1].Value] = (option.Success ? option : Regex.Match(select.Value, "<option value=\"([^\"]*)\"")).Groups[1].Value;
         }
         foreach (var (name, value) in fields)
-            if (value == null) form.Remove(name); else form[name] = value;
+            form[name] = value;
         return Html = http.PostAsync(url, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
     }
 
