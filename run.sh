@@ -11,16 +11,17 @@ cp stubs/login.aspx src/login.aspx
 DB="mariadbd --no-defaults --user=root --datadir=$RUN/mysql --socket=$RUN/mysql.sock --bind-address=127.0.0.1 --port=3306 --lower-case-table-names=1"
 SQL="mariadb --no-defaults --socket=$RUN/mysql.sock -uroot"
 trap 'kill $(jobs -p) 2>/dev/null; wait' EXIT
+NEW=
 if [ ! -d "$RUN/mysql" ]; then
     mariadb-install-db --no-defaults --user=root --datadir="$RUN/mysql" --lower-case-table-names=1 >"$RUN/install.log"
-    $DB >"$RUN/mysql.log" 2>&1 &
-    until $SQL -e 'select 1' >/dev/null 2>&1; do sleep 1; done
+    NEW=1
+fi
+$DB >"$RUN/mysql.log" 2>&1 &
+until $SQL -e 'select 1' >/dev/null 2>&1; do sleep 1; done
+if [ -n "$NEW" ]; then
     $SQL -e "create database pos character set utf8mb4 collate utf8mb4_unicode_ci;
              create user 'pos'@'127.0.0.1' identified by 'pos'; grant all on pos.* to 'pos'@'127.0.0.1';"
     $SQL pos <db/schema.sql
-else
-    $DB >"$RUN/mysql.log" 2>&1 &
-    until $SQL -e 'select 1' >/dev/null 2>&1; do sleep 1; done
 fi
 
 fastcgi-mono-server4 /applications=/:"$ROOT/src/" /socket=tcp:127.0.0.1:9000 >"$RUN/fastcgi.log" 2>&1 &

@@ -51,7 +51,7 @@ public class Browser
 
     // The name of the check box in the grid row of that member id.
     public string CheckBoxOf(long memberId) =>
-        Regex.Match(Html, "name=\"([^\"]*ckID)\"[^>]*>(?:</span>)?</td><td>" + memberId + "</td>").Groups[1].Value;
+        Regex.Match(Html, "name=\"([^\"]*ckID)\"[^>]*></td><td>" + memberId + "</td>").Groups[1].Value;
 
     public static object Sql(string sql, params object[] values)
     {

@@ -101,7 +101,8 @@ public class PageTests
         Assert.Equal(0L, Convert.ToInt64(Sql("select count(*) from rewardpointsummary where MemberID in (@p0, @p1)", first, second)));
         Assert.Equal((int)owner, Sql("select MemberID from rewardpointhistory where HistoryID = @p0", history));
         Assert.Equal((int)owner, Sql("select MemberID from redeempointordertransaction where TransactionID = @p0", redeem));
-        Assert.Equal(3m, Sql("select TotalPoint from rewardpointsummary where MemberID = @p0 and (select Deleted from members where MemberID = @p0) = 0", kept));
+        Assert.Equal(3m, Sql("select TotalPoint from rewardpointsummary where MemberID = @p0", kept));
+        Assert.Equal(0L, Convert.ToInt64(Sql("select Deleted from members where MemberID = @p0", kept)));
     }
 
     [Fact]
