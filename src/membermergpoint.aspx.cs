@@ -622,7 +622,7 @@ public partial class MemberMergpoint : System.Web.UI.Page
         }
         
 
-        long totalPoint = totalPointAfterUpdate + adjustPoint;
+        long totalPoint = totalPointAfterUpdate - adjustPoint;
         string reason = editReason;
         reason = pRoMiSeUtil.pRoMiSeUtil.ReplaceSuitableStringForSQL(editReason);
         DateTime currentdt = POSUtilSQL.GetServerCurrentDateTime(objDB, objConn);

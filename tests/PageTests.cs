@@ -133,14 +133,14 @@ public class PageTests
 
         Assert.Contains("alert('ทำรายการเรียบร้อย แต้มที่ทำการเพิ่ม 25 แต้ม');", html);
         Assert.Equal(125m, Sql("select TotalPoint from rewardpointsummary where MemberID = @p0", member));
-        Assert.Equal(0, Sql("select StaffID from rewardpointhistory where MemberID = @p0 and PointType = 5 and TotalPoint = 25 and Reason = 'it''s a gift'", member));
+        Assert.Equal(0, Sql("select StaffID from rewardpointhistory where MemberID = @p0 and PointType = 5 and TotalPoint = 25 and PreviousPoint = 100 and Reason = 'it''s a gift'", member));
 
         browser = new Browser("Staffid=7");
         browser.Open(code);
         browser.Post(("txtAddpoint", "-40"), ("txtAddPointReason", "returned"), ("bntAddpoint", "ปรับปรุง"));
 
         Assert.Equal(85m, Sql("select TotalPoint from rewardpointsummary where MemberID = @p0", member));
-        Assert.Equal(7, Sql("select StaffID from rewardpointhistory where MemberID = @p0 and PointType = 5 and TotalPoint = -40 and Reason = 'returned'", member));
+        Assert.Equal(7, Sql("select StaffID from rewardpointhistory where MemberID = @p0 and PointType = 5 and TotalPoint = -40 and PreviousPoint = 125 and Reason = 'returned'", member));
     }
 
     [Fact]
