@@ -331,11 +331,11 @@ public partial class MemberMergpoint : System.Web.UI.Page
                         //ผ่าน เสร็จ
                         if (langid == 2)
                         {
-                            script = "alert('รวมแต้มได้ " + totalPoint + " แต้ม ให้กับ " + DdlMemberName.SelectedItem.Text + "');window.opener.location.reload();window.close();";
+                            script = "alert('รวมแต้มได้ " + totalPoint + " แต้ม ให้กับ " + HttpUtility.JavaScriptStringEncode(DdlMemberName.SelectedItem.Text) + "');window.opener.location.reload();window.close();";
                         }
                         else
                         {
-                            script = "alert('Merge Point " + totalPoint + " Point for " + DdlMemberName.SelectedItem.Text + "');window.opener.location.reload();window.close();";
+                            script = "alert('Merge Point " + totalPoint + " Point for " + HttpUtility.JavaScriptStringEncode(DdlMemberName.SelectedItem.Text) + "');window.opener.location.reload();window.close();";
                         }
 
                     }
@@ -500,11 +500,11 @@ public partial class MemberMergpoint : System.Web.UI.Page
             {
                 if (langid == 2)
                 {
-                    script = "alert('ไม่สามารถทำรายการได้ เนี่องจากมีค้นหา member " + txtMemcode + " ได้มากกว่าหนึ่งรายการ กรุณาทำการรวมแต้มก่อน');";
+                    script = "alert('ไม่สามารถทำรายการได้ เนี่องจากมีค้นหา member " + HttpUtility.JavaScriptStringEncode(txtMemcode) + " ได้มากกว่าหนึ่งรายการ กรุณาทำการรวมแต้มก่อน');";
                 }
                 else
                 {
-                    script = "alert('Error because search member : " + txtMemcode + " more than 1 transaction.Please merge point before.');";
+                    script = "alert('Error because search member : " + HttpUtility.JavaScriptStringEncode(txtMemcode) + " more than 1 transaction.Please merge point before.');";
                 }
                 flag = false;
             }
@@ -575,7 +575,7 @@ public partial class MemberMergpoint : System.Web.UI.Page
         }
         catch (Exception er)
         {
-            script = er.ToString();
+            script = "alert('Error " + HttpUtility.JavaScriptStringEncode(er.Message) + "');";
             ScriptManager.RegisterStartupScript(this, this.GetType(), "script_ref_name", script, true);
         }
     }

@@ -85,7 +85,7 @@ public class PageTests
     public void MergingMovesTheTickedMembersPointsAndRowsToTheOwner()
     {
         string code = NewCode();
-        long owner = Member(code, "Owner", summary: 10), first = Member(code, "First", summary: 5), second = Member(code, "Second", summary: 7);
+        long owner = Member(code, "Owner's", summary: 10), first = Member(code, "First", summary: 5), second = Member(code, "Second", summary: 7);
         long kept = Member(code, "Kept", summary: 3);
         string history = (string)Sql("insert into rewardpointhistory (HistoryID, MemberID, TotalPoint) values (uuid(), @p0, 5); select HistoryID from rewardpointhistory where MemberID = @p0", first);
         long redeem = (long)(ulong)Sql("insert into redeempointordertransaction (MemberID) values (@p0); select last_insert_id()", second);
@@ -95,7 +95,7 @@ public class PageTests
 
         string html = browser.Post(("bntMergePoint", "รวมแต้ม"), (browser.CheckBoxOf(first), "on"), (browser.CheckBoxOf(second), "on"));
 
-        Assert.Contains($"alert('รวมแต้มได้ 22 แต้ม ให้กับ {owner} - Owner Test');", html);
+        Assert.Contains($"alert('รวมแต้มได้ 22 แต้ม ให้กับ {owner} - Owner\\u0027s Test');", html);
         Assert.Equal(22m, Sql("select TotalPoint from rewardpointsummary where MemberID = @p0", owner));
         Assert.Equal(2L, Convert.ToInt64(Sql("select count(*) from members where MemberID in (@p0, @p1) and Activated = 0 and Deleted = 1", first, second)));
         Assert.Equal(0L, Convert.ToInt64(Sql("select count(*) from rewardpointsummary where MemberID in (@p0, @p1)", first, second)));
