@@ -54,7 +54,7 @@ public partial class MemberMergpoint : System.Web.UI.Page
             }
             else
             {
-                MemCode = Request.QueryString["MemberCode"].ToString();
+                MemCode = Request.QueryString["MemberCode"];
                 getDataMember(MemCode);
                 getPointMember(MemCode);
             }
@@ -123,8 +123,7 @@ public partial class MemberMergpoint : System.Web.UI.Page
 
     private void getPointMember(string MemCode)
     {
-        string strSQL = "";
-        strSQL = "select * from members where deleted=0 and membercode = '" + MySqlHelper.EscapeString(MemCode) + "'";
+        string strSQL = "select * from members where deleted=0 and membercode = '" + MySqlHelper.EscapeString(MemCode) + "'";
 
         DataTable table = objDB.List(strSQL, objConn);
         int langid = Convert.ToInt32(Session["LangID"]);
@@ -156,9 +155,7 @@ public partial class MemberMergpoint : System.Web.UI.Page
 
     private void getDataMember(string MemCode)
     {
-        string strWhere = "";
-
-        strWhere = " and membercode = '" + MySqlHelper.EscapeString(MemCode.Replace("_DUP", "")) + "'";
+        string strWhere = " and membercode = '" + MySqlHelper.EscapeString(MemCode.Replace("_DUP", "")) + "'";
         
         string strSQL = "select t1.*";
         strSQL = strSQL + " ,concat(concat(concat(concat(cast(t1.MemberID as char),' - '),trim(MemberFirstName)),' '),trim(MemberLastName)) NameMember \r\n";
@@ -206,8 +203,7 @@ public partial class MemberMergpoint : System.Web.UI.Page
             //รวมแต้ม = แต้มคนที่ 1 + แต้มคนที่ 2 +...
             //update แต้มเข้า สมาชิก
 
-            ArrayList arr = new ArrayList();
-            arr = ckMemberMergePoint();
+            ArrayList arr = ckMemberMergePoint();
             string strSQL = "";
             if (arr.Count > 0)
             {
@@ -409,7 +405,7 @@ public partial class MemberMergpoint : System.Web.UI.Page
             
             if (e.Row.Cells[6].Text != "-" && e.Row.Cells[6].Text != "&nbsp;")
             {
-                tempDate = Convert.ToDateTime(e.Row.Cells[6].Text.ToString());
+                tempDate = Convert.ToDateTime(e.Row.Cells[6].Text);
                 e.Row.Cells[6].Text = tempDate.ToString("dd-MM-yyyy");  
                 
             }
@@ -421,9 +417,7 @@ public partial class MemberMergpoint : System.Web.UI.Page
         int langid = Convert.ToInt32(Session["LangID"]);
         if (DdlMemberName.SelectedItem.Value != "0")
         {
-            string strWhere = "";
-
-            strWhere = " and membercode = '" + MySqlHelper.EscapeString(Request.QueryString["MemberCode"].ToString()) + "'";
+            string strWhere = " and membercode = '" + MySqlHelper.EscapeString(Request.QueryString["MemberCode"]) + "'";
 
             string strSQL = "select t1.* \r\n";
             strSQL = strSQL + " ,t3.MemberGroupName,TotalPoint,concat(concat(trim(MemberFirstName),' '),trim(MemberLastName)) NameMember \r\n";
@@ -493,7 +487,7 @@ public partial class MemberMergpoint : System.Web.UI.Page
             bool flag = false;
             string strSQL = "";
             int langid = Convert.ToInt32(Session["LangID"]);
-            strSQL = "select * from members where deleted=0 and membercode = '" + MySqlHelper.EscapeString(txtMemcode.ToString()) + "'";
+            strSQL = "select * from members where deleted=0 and membercode = '" + MySqlHelper.EscapeString(txtMemcode) + "'";
             DataTable dtMem = objDB.List(strSQL, objConn);
             flag = true;
             if (dtMem.Rows.Count > 1)
@@ -623,8 +617,7 @@ public partial class MemberMergpoint : System.Web.UI.Page
         
 
         long totalPoint = totalPointAfterUpdate - adjustPoint;
-        string reason = editReason;
-        reason = pRoMiSeUtil.pRoMiSeUtil.ReplaceSuitableStringForSQL(editReason);
+        string reason = pRoMiSeUtil.pRoMiSeUtil.ReplaceSuitableStringForSQL(editReason);
         DateTime currentdt = POSUtilSQL.GetServerCurrentDateTime(objDB, objConn);
         string strPointDate = pRoMiSeUtil.pRoMiSeUtil.FormatDateForMySQL(currentdt);
         string strDateTime = pRoMiSeUtil.pRoMiSeUtil.FormatDateTimeForMySQL(currentdt);
@@ -649,8 +642,7 @@ public partial class MemberMergpoint : System.Web.UI.Page
     }
     private int AutoCreateRewardPointSummaryFromRewardPointHistory(string memberID)
     {
-        string sql;
-        sql = "Select Sum(TotalPoint) as TotalPoint From RewardPointHistory Where MemberID = " + memberID;
+        string sql = "Select Sum(TotalPoint) as TotalPoint From RewardPointHistory Where MemberID = " + memberID;
 
         DataTable dtTotalPoint = objDB.List(sql,objConn);
         int totalPoint=0;
@@ -661,8 +653,7 @@ public partial class MemberMergpoint : System.Web.UI.Page
         else
             totalPoint = Convert.ToInt32(dtTotalPoint.Rows[0]["TotalPoint"]);
         
-        string strDateTime;
-        strDateTime = pRoMiSeUtil.pRoMiSeUtil.FormatDateTimeForMySQL(POSUtilSQL.GetServerCurrentDateTime(objDB, objConn));
+        string strDateTime = pRoMiSeUtil.pRoMiSeUtil.FormatDateTimeForMySQL(POSUtilSQL.GetServerCurrentDateTime(objDB, objConn));
         
         sql = " Insert INTO RewardPointSummary(MemberID, TotalPoint, UpdateDate) VALUES(" + 
                memberID + ", "+totalPoint.ToString()+", "+strDateTime +")";
