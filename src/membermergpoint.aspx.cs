@@ -24,7 +24,7 @@ public partial class MemberMergpoint : System.Web.UI.Page
     public string MemCode;
     public string txtMemcode;
     public string Mempoint = "";
-    public long pointAdjust;
+    public long totalPointAfterUpdate;
 
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -111,7 +111,7 @@ public partial class MemberMergpoint : System.Web.UI.Page
 
     }
 
-    private void IntDDlMembers(DataTable dt)
+    private void InitDdlMembers(DataTable dt)
     {
         DdlMemberName.DataSource = dt;
         DdlMemberName.DataValueField = "MemberID";
@@ -168,7 +168,7 @@ public partial class MemberMergpoint : System.Web.UI.Page
 
         dtMember = objDB.List(strSQL, objConn);
 
-        IntDDlMembers(dtMember);
+        InitDdlMembers(dtMember);
         txtMemcode = MemCode;
 
     }
@@ -181,12 +181,12 @@ public partial class MemberMergpoint : System.Web.UI.Page
     private ArrayList ckMemberMergePoint()
     {
         ArrayList arr = new ArrayList();
-        foreach (GridViewRow gv in gvReport.Rows)
+        foreach (GridViewRow row in gvReport.Rows)
         {
-            CheckBox ckbox = (CheckBox)gv.FindControl("ckID");
+            CheckBox ckbox = (CheckBox)row.FindControl("ckID");
             if (ckbox.Checked)
             {
-                arr.Add(MySqlHelper.EscapeString(gv.Cells[1].Text));
+                arr.Add(MySqlHelper.EscapeString(row.Cells[1].Text));
             }
         }
         return arr;
@@ -544,15 +544,15 @@ public partial class MemberMergpoint : System.Web.UI.Page
                 DataTable dt2 = objDB.List(strSQL, objConn);
                 if (dt2.Rows.Count > 0)
                 {
-                    pointAdjust = pointAdjust + Convert.ToInt64(txtAddpoint.Value) + Convert.ToInt64(dt2.Rows[0]["TotalPoint"]);
+                    totalPointAfterUpdate = totalPointAfterUpdate + Convert.ToInt64(txtAddpoint.Value) + Convert.ToInt64(dt2.Rows[0]["TotalPoint"]);
 
                 }
                 else
                 {
-                    pointAdjust = pointAdjust + Convert.ToInt64(txtAddpoint.Value);
+                    totalPointAfterUpdate = totalPointAfterUpdate + Convert.ToInt64(txtAddpoint.Value);
 
                 }
-                bool bPointAdjust = ManagementPointAdjust(pointAdjust, Convert.ToInt64(txtAddpoint.Value), dtMem.Rows[0]["Memberid"].ToString(), txtAddPointReason.Value);
+                bool bPointAdjust = ManagementPointAdjust(totalPointAfterUpdate, Convert.ToInt64(txtAddpoint.Value), dtMem.Rows[0]["Memberid"].ToString(), txtAddPointReason.Value);
                 if (bPointAdjust)
                 {
                     if (langid == 2)
@@ -616,7 +616,7 @@ public partial class MemberMergpoint : System.Web.UI.Page
         }
         
 
-        long totalPoint = totalPointAfterUpdate - adjustPoint;
+        long previousPoint = totalPointAfterUpdate - adjustPoint;
         string reason = pRoMiSeUtil.pRoMiSeUtil.ReplaceSuitableStringForSQL(editReason);
         DateTime currentdt = POSUtilSQL.GetServerCurrentDateTime(objDB, objConn);
         string strPointDate = pRoMiSeUtil.pRoMiSeUtil.FormatDateForMySQL(currentdt);
@@ -624,7 +624,7 @@ public partial class MemberMergpoint : System.Web.UI.Page
 
         try
         {
-            sql = "insert into rewardpointhistory(HistoryID, HistoryComputerID, TransactionID, ComputerID, PointType, ShopID, ShopCode, ShopName, PointDate,PreviousPoint, TotalPoint, MemberID, StaffID, HistoryDateTime, InsertAtHQDateTime, Reason, AlreadyExportToHQ) Values('" + Guid.NewGuid() + "', 0 , 0 ,0 , 5, 0, '', '', " + strPointDate + ", " + totalPoint.ToString() + ", " + adjustPoint.ToString() + ", " + memberID + ", " + staffID + ", " + strDateTime + ", " + strDateTime + ", '" + reason + "', 0) ";
+            sql = "insert into rewardpointhistory(HistoryID, HistoryComputerID, TransactionID, ComputerID, PointType, ShopID, ShopCode, ShopName, PointDate,PreviousPoint, TotalPoint, MemberID, StaffID, HistoryDateTime, InsertAtHQDateTime, Reason, AlreadyExportToHQ) Values('" + Guid.NewGuid() + "', 0 , 0 ,0 , 5, 0, '', '', " + strPointDate + ", " + previousPoint.ToString() + ", " + adjustPoint.ToString() + ", " + memberID + ", " + staffID + ", " + strDateTime + ", " + strDateTime + ", '" + reason + "', 0) ";
             objDB.sqlExecute(sql, objConn);
             sql = " update RewardPointSummary Set TotalPoint = '" + totalPointAfterUpdate + "' , UpdateDate = " + strDateTime + " Where MemberID = " + memberID + " ";
             objDB.sqlExecute(sql, objConn);
